@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Reflection;
 using System.Threading;
@@ -124,7 +126,7 @@ namespace TalmeDor
 			}
 			// The main portal tab cannot be closed. UpLoadDoc reads its proxy settings, so it must
 			// exist before any upload.
-			_mainBrowserTab = AddBrowserTab("Böngésző", "https://portal.example", false);
+			_mainBrowserTab = AddBrowserTab("Böngésző", ConfigurationManager.AppSettings["PortalUrl"], false);
 		}
 
 		private BrowserTab AddBrowserTab(string title, string startUrl, bool closable = true)
@@ -170,6 +172,22 @@ namespace TalmeDor
 			catch (Exception ex)
 			{
 				_errorList.Enqueue(new ErrorMessage(ex, "TabControlPageClosing",LastKnonwUser));
+			}
+		}
+
+		/// <summary>
+		/// Each open Word document is closed as closing its tab closes it. While the user keeps
+		/// one open, the window stays open.
+		/// </summary>
+		private void MainFormFormClosing(object sender, FormClosingEventArgs e)
+		{
+			foreach (CustomTab.TabPage page in tabControl.Pages.Where(p => p.Control is WordTab).ToList())
+			{
+				if (!tabControl.ClosePage(page))
+				{
+					e.Cancel = true;
+					return;
+				}
 			}
 		}
 
@@ -268,6 +286,23 @@ namespace TalmeDor
 		}
 
 		#region Word
+		/// <summary>
+		/// Starts Word when none runs (none yet, or it has quit) and subscribes to its events.
+		/// </summary>
+		private void GetWordInstance()
+		{
+			if (_wordApp != null)
+				return;
+			_wordApp = new Word.ApplicationClass();
+			_wordApp.DocumentBeforeSave += WordInstanceEventsDocumentBeforeSave;
+			_wordApp.DocumentBeforeClose += WordInstanceEventsDocumentBeforeClose;
+			_wordApp.DocumentOpen += WordInstanceEventsDocumentOpen;
+			_wordApp.NewDocument += WordInstanceEventsNewDocument;
+			_wordApp.ApplicationEvents4_Event_Quit += WordInstanceEventsQuit;
+			_wordApp.WindowActivate += WordInstanceEventsWindowActivate;
+			_wordVersion = _wordApp.Version;
+		}
+
 		private bool ContainsKeyOpenDoc(Guid? docGuid)
 		{
 			if (!docGuid.HasValue)
@@ -664,7 +699,7 @@ namespace TalmeDor
 						// Example: program "abc/" and document "3f25..._2.doc" give
 						// ".../abc/publicup/zsfeltoltes.aspx?filename=3f25....doc". An untracked
 						// document gives an empty program segment.
-						var uploadTo = "https://portal.example/" + GetProgName(doc.FullName) +
+						var uploadTo = ConfigurationManager.AppSettings["PortalUrl"] + "/" + GetProgName(doc.FullName) +
 										"publicup/zsfeltoltes.aspx?filename=" +
 										doc.Name.Substring(0, doc.Name.LastIndexOf("_", StringComparison.Ordinal)) + ".doc";
 						var data = new byte[stream.Length];

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Windows.Forms;
 using System.Reflection;
 using System.Net.Mail;
 using System.Net;
+using Word = Microsoft.Office.Interop.Word;
 
 namespace TalmeDor
 {
@@ -88,7 +90,7 @@ namespace TalmeDor
                           s += Environment.NewLine + Environment.NewLine;  
                       }  
 
-                      SmtpClient client = new SmtpClient("smtp.googlemail.com", 587);
+                      SmtpClient client = new SmtpClient(ConfigurationManager.AppSettings["SmtpHost"], int.Parse(ConfigurationManager.AppSettings["SmtpPort"]));
                       client.UseDefaultCredentials = false;
                       client.Credentials = new NetworkCredential("bugreport@mail.example", "PASSWORD_PLACEHOLDER");
                       client.EnableSsl = true;
