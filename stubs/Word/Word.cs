@@ -3,6 +3,7 @@
 // on files: a document is the bytes of its file. Save() and Activate() stand for the user's Ctrl+S
 // and a click on a document's window in Word, and Running lists the Word instances that have not
 // quit; no project code calls them: they are there for tests and tries.
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -74,7 +75,7 @@ namespace Microsoft.Office.Interop.Word
         internal void Activated(Document doc) { WindowActivate?.Invoke(doc, new Window()); }
     }
 
-    public class Documents
+    public class Documents : IEnumerable
     {
         private readonly ApplicationClass _application;
         internal readonly List<Document> List = new List<Document>();
@@ -85,6 +86,8 @@ namespace Microsoft.Office.Interop.Word
         }
 
         public int Count { get { return List.Count; } }
+
+        public IEnumerator GetEnumerator() { return List.GetEnumerator(); }
 
         public Document OpenOld(ref object FileName, ref object ConfirmConversions, ref object ReadOnly,
             ref object AddToRecentFiles, ref object PasswordDocument, ref object PasswordTemplate, ref object Revert,

@@ -96,7 +96,7 @@ namespace TalmeDor.Tests
             return ((WordTab)Tabs(form).CurrentPage.Control).MyDoc;
         }
 
-        public static Word.ApplicationClass Word(MainForm form)
+        public static Word.ApplicationClass WordOf(MainForm form)
         {
             return Field<Word.ApplicationClass>(form, "_wordApp");
         }
@@ -169,7 +169,7 @@ namespace TalmeDor.Tests
                 _answers = new Queue<DialogResult>(answers);
                 _timer.Tick += (s, e) =>
                 {
-                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && f.Visible).ToList())
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => (f.GetType().Name == "MessageBoxForm" || f is ProxySettings) && f.Visible).ToList())
                     {
                         Texts.Add(box.Text + ": " + box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(box));
                         if (_answers.Count > 0)

@@ -64,7 +64,7 @@ namespace TalmeDor.Tests
             using (new Prompts(DialogResult.No))
                 form.Close();
             Assert.True(form.IsDisposed);
-            Assert.Null(Word(form));
+            Assert.Null(WordOf(form));
         }
     }
 }
