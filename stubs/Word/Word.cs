@@ -144,17 +144,19 @@ namespace Microsoft.Office.Interop.Word
             ref object EmbedTrueTypeFonts, ref object SaveNativePictureFormat, ref object SaveFormsData,
             ref object SaveAsAOCELetter)
         {
-            if (!_application.BeforeSave(this))
-                return;
-            FullName = Path.GetFullPath((string)FileName);
-            File.WriteAllBytes(FullName, _content);
-            Saved = true;
+            Write(Path.GetFullPath((string)FileName));
         }
 
         public void Save()
         {
+            Write(FullName);
+        }
+
+        private void Write(string path)
+        {
             if (!_application.BeforeSave(this))
                 return;
+            FullName = path;
             File.WriteAllBytes(FullName, _content);
             Saved = true;
         }

@@ -106,7 +106,7 @@ namespace TalmeDor.Tests
         /// </summary>
         public static void ClickTab(CustomTab.PageCollection tabs, CustomTab.TabPage page, bool onCloseMark)
         {
-            var tab = tabs.TabRectangle(tabs.Pages.IndexOf(page));
+            var tab = tabs.TabRectangles()[tabs.Pages.IndexOf(page)];
             var at = onCloseMark ? CustomTab.PageCollection.CloseMarkRectangle(tab) : new System.Drawing.Rectangle(tab.X + 4, tab.Y + 4, 1, 1);
             Call(tabs, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, at.X + at.Width / 2, at.Y + at.Height / 2, 0));
         }

@@ -95,17 +95,20 @@ namespace TalmeDor.CustomTab
 			base.OnResize(e);
 		}
 
-		internal Rectangle TabRectangle(int index)
+		/// <summary>
+		/// The tabs' places along the row, one a page, in the pages' order.
+		/// </summary>
+		internal List<Rectangle> TabRectangles()
 		{
+			var tabs = new List<Rectangle>();
 			int x = 0;
-			for (int i = 0; ; i++)
+			foreach (TabPage page in _pages)
 			{
-				TabPage page = _pages[i];
 				int width = (page.Image == null ? 0 : 20) + TextRenderer.MeasureText(page.Text, Font).Width + 12 + MarkSize;
-				if (i == index)
-					return new Rectangle(x, TopMargin, width, RowHeight);
+				tabs.Add(new Rectangle(x, TopMargin, width, RowHeight));
 				x += width;
 			}
+			return tabs;
 		}
 
 		internal static Rectangle CloseMarkRectangle(Rectangle tab)
@@ -116,9 +119,10 @@ namespace TalmeDor.CustomTab
 		protected override void OnMouseClick(MouseEventArgs e)
 		{
 			base.OnMouseClick(e);
+			List<Rectangle> tabs = TabRectangles();
 			for (int i = 0; i < _pages.Count; i++)
 			{
-				Rectangle tab = TabRectangle(i);
+				Rectangle tab = tabs[i];
 				if (!tab.Contains(e.Location))
 					continue;
 				if (_pages[i].Closable && CloseMarkRectangle(tab).Contains(e.Location))
@@ -132,10 +136,11 @@ namespace TalmeDor.CustomTab
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
+			List<Rectangle> tabs = TabRectangles();
 			for (int i = 0; i < _pages.Count; i++)
 			{
 				TabPage page = _pages[i];
-				Rectangle tab = TabRectangle(i);
+				Rectangle tab = tabs[i];
 				if (page == _currentPage)
 					using (var brush = new SolidBrush(TabColor))
 						e.Graphics.FillRectangle(brush, tab);
