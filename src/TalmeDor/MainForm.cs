@@ -223,6 +223,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
+				_fastOpen = false;
 				_errorList.Enqueue(new ErrorMessage(ex, "BrowserTabDocDownloaded",LastKnonwUser));
 				MessageBox.Show(@"Hiba történt a dokumentum letöltése közben: " + ex.Message, "Alkalmazás Szolgaltató Központ");
 				try
@@ -532,6 +533,7 @@ namespace TalmeDor
 				}
 				catch (Exception ex)
 				{
+					_fastClose = false;
 					_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnonwUser));
 				}
 			}
@@ -549,6 +551,7 @@ namespace TalmeDor
 				}
 				catch (Exception ex)
 				{
+					_fastClose = false;
 					_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnonwUser));
 				}
 			}
@@ -619,7 +622,8 @@ namespace TalmeDor
 			try
 			{
 				var doc = (Word.Document)docObject;
-				saveFileDialog.ShowDialog();
+				if (saveFileDialog.ShowDialog() != DialogResult.OK)
+					return;
 				object fileName = saveFileDialog.FileName;
 				object origPath = doc.FullName;
 				var oldVal = doc.Saved;

@@ -92,7 +92,7 @@ namespace TalmeDor
 
                       SmtpClient client = new SmtpClient(ConfigurationManager.AppSettings["SmtpHost"], int.Parse(ConfigurationManager.AppSettings["SmtpPort"]));
                       client.UseDefaultCredentials = false;
-                      client.Credentials = new NetworkCredential("bugreport@mail.example", "PASSWORD_PLACEHOLDER");
+                      client.Credentials = new NetworkCredential("bugreport@mail.example", ConfigurationManager.AppSettings["SmtpPassword"]);
                       client.EnableSsl = true;
                       client.Send("bugreport@mail.example",
                                   "developer@mail.example",

@@ -60,7 +60,7 @@ namespace TalmeDor.Tests
         {
             using (var portal = new StandIn("Portal", PortalPort))
             {
-                var form = Start();
+                var form = Start(out var errors);
                 try
                 {
                     var guid = Guid.NewGuid();
@@ -80,6 +80,17 @@ namespace TalmeDor.Tests
                         empty.Save();
                         Assert.StartsWith("Alkalmazás Szolgáltató Központ: A dokumentum szerverre mentése sikertelen!", prompts.Texts.Single());
                     }
+                    // Yes to a local copy, then Cancel in its file dialog, which runs on a thread of
+                    // its own: no copy is written, so the failed upload is the only error.
+                    var errorCount = errors.Count;
+                    using (new Prompts(DialogResult.Yes))
+                    using (new System.Threading.Timer(_ =>
+                    {
+                        foreach (var dialog in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Mentés...").ToList())
+                            dialog.BeginInvoke((Action)(() => dialog.DialogResult = DialogResult.Cancel));
+                    }, null, 100, 100))
+                        empty.Save();
+                    Assert.Equal(errorCount + 1, errors.Count);
 
                     // Closing a changed document with Yes uploads it; a failed upload keeps it open.
                     empty.Saved = false;
