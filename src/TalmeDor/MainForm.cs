@@ -24,7 +24,7 @@ namespace TalmeDor
 		private BrowserTab _mainBrowserTab;
 		private readonly Queue<ErrorMessage> _errorList;
 
-		public string LastKnonwUser = string.Empty;
+		public string LastKnownUser = string.Empty;
 
 		/// <summary>
 		/// These static flags are raised around the application's own open, close and save calls,
@@ -171,7 +171,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "TabControlPageClosing",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "TabControlPageClosing",LastKnownUser));
 			}
 		}
 
@@ -224,7 +224,7 @@ namespace TalmeDor
 			catch (Exception ex)
 			{
 				_fastOpen = false;
-				_errorList.Enqueue(new ErrorMessage(ex, "BrowserTabDocDownloaded",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "BrowserTabDocDownloaded",LastKnownUser));
 				MessageBox.Show(@"Hiba történt a dokumentum letöltése közben: " + ex.Message, "Alkalmazás Szolgaltató Központ");
 				try
 				{
@@ -278,7 +278,7 @@ namespace TalmeDor
 
 		void BrowserTabUserNameFound(object sender, UserNameFoundEventArgs e)
 		{
-			LastKnonwUser = e.UserName;
+			LastKnownUser = e.UserName;
 		}
 
 		public string WordVersion
@@ -358,7 +358,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "DocumentBeforeSave",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "DocumentBeforeSave",LastKnownUser));
 			}
 
 			// Also reached after an exception, so a failed upload still leaves Word's save
@@ -382,7 +382,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "DocumentBeforeClose",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "DocumentBeforeClose",LastKnownUser));
 			}
 			cancel = true;
 		}
@@ -403,7 +403,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "WordEventDocumentOpen",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "WordEventDocumentOpen",LastKnownUser));
 			}
 		}
 
@@ -420,7 +420,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "WordEventNewDocument",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "WordEventNewDocument",LastKnownUser));
 			}
 		}
 		/// <summary>
@@ -476,7 +476,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "WordEventWindowActivate",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "WordEventWindowActivate",LastKnownUser));
 			}
 		}
 
@@ -491,7 +491,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(ex, "AddToOpenDocument",LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(ex, "AddToOpenDocument",LastKnownUser));
 			}
 		}
 		/// <summary>
@@ -534,7 +534,7 @@ namespace TalmeDor
 				catch (Exception ex)
 				{
 					_fastClose = false;
-					_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnonwUser));
+					_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnownUser));
 				}
 			}
 			else
@@ -552,7 +552,7 @@ namespace TalmeDor
 				catch (Exception ex)
 				{
 					_fastClose = false;
-					_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnonwUser));
+					_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnownUser));
 				}
 			}
 
@@ -569,7 +569,7 @@ namespace TalmeDor
 					}
 					catch (Exception ex)
 					{
-						_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnonwUser));
+						_errorList.Enqueue(new ErrorMessage(ex, "CloseDoc.ClosingDoc",LastKnownUser));
 					}
 				}
 			}
@@ -641,7 +641,7 @@ namespace TalmeDor
 			}
 			catch (Exception ex)
 			{
-				_errorList.Enqueue(new ErrorMessage(null, "WordInstanceSaveEvent: " + ex, LastKnonwUser));
+				_errorList.Enqueue(new ErrorMessage(null, "WordInstanceSaveEvent: " + ex, LastKnownUser));
 			}
 			finally
 			{
@@ -714,13 +714,13 @@ namespace TalmeDor
 						// response is logged and returns false.
 						if (responseStr.StartsWith("Sikeres feltöltés!"))
 							return true;
-						_errorList.Enqueue(new ErrorMessage(null, "UpLoadDoc.Response:" + responseStr, LastKnonwUser));
+						_errorList.Enqueue(new ErrorMessage(null, "UpLoadDoc.Response:" + responseStr, LastKnownUser));
 						return false;
 					}
 				}
 				catch (Exception ex)
 				{
-					_errorList.Enqueue(new ErrorMessage(ex, "UpLoadDoc",LastKnonwUser));
+					_errorList.Enqueue(new ErrorMessage(ex, "UpLoadDoc",LastKnownUser));
 					return false;
 				}
 				finally
@@ -732,7 +732,7 @@ namespace TalmeDor
 					}
 					catch (Exception ex)
 					{
-						_errorList.Enqueue(new ErrorMessage(ex, "UploadDoc.File.Delete",LastKnonwUser));
+						_errorList.Enqueue(new ErrorMessage(ex, "UploadDoc.File.Delete",LastKnownUser));
 					}
 				}
 			}

@@ -62,7 +62,7 @@ namespace TalmeDor
                     {
                       if (mainForm != null)
                       {
-                        s += mainForm.LastKnonwUser + Environment.NewLine;
+                        s += mainForm.LastKnownUser + Environment.NewLine;
                       }
                       
                       s += DateTime.Now + " " + Environment.OSVersion.Platform + " " + Environment.OSVersion.ServicePack + Environment.NewLine;

@@ -54,7 +54,7 @@ namespace TalmeDor.Tests
                 Field<ToolStripMenuItem>(tab, "toolStripRememberUser").Checked = true;
                 Field<ToolStripMenuItem>(tab, "toolStripRememberPassword").Checked = true;
                 Call(tab.WebBrowser, "OnUserNameFound", new UserNameFoundEventArgs("anna", "titok"));
-                Assert.Equal("anna", form.LastKnonwUser);
+                Assert.Equal("anna", form.LastKnownUser);
                 Assert.DoesNotContain("anna", File.ReadAllText(ConfigFile));
 
                 tab.proxySettings.proxyUser = "proxyanna";
