@@ -131,14 +131,14 @@ namespace TalmeDor
 
 		private BrowserTab AddBrowserTab(string title, string startUrl, bool closable = true)
 		{
-			BrowserTab doc = new BrowserTab(startUrl);
-			tabControl.Add(new CustomTab.TabPage(title, doc, null, closable));
+			BrowserTab browserTab = new BrowserTab(startUrl);
+			tabControl.Add(new CustomTab.TabPage(title, browserTab, null, closable));
 
-			doc.DocDownloaded += BrowserTabDocDownloaded;
-			doc.NewWindowStarted += BrowserTabNewWindowStarted;
-			doc.CloseApp += BrowserTabCloseApp;
-			doc.UserNameFound += BrowserTabUserNameFound;
-			return doc;
+			browserTab.DocDownloaded += BrowserTabDocDownloaded;
+			browserTab.NewWindowStarted += BrowserTabNewWindowStarted;
+			browserTab.CloseApp += BrowserTabCloseApp;
+			browserTab.UserNameFound += BrowserTabUserNameFound;
+			return browserTab;
 		}
 
 		private void AddWordTab(Word.Document doc)
@@ -483,11 +483,11 @@ namespace TalmeDor
 		/// <summary>
 		/// A megnyitott dokumentumok, és a hozzá tartozó alkalmazások dictionary-be mentése
 		/// </summary>
-		public void AddToOpenDocument(Guid name, string program)
+		public void AddToOpenDocument(Guid docGuid, string program)
 		{
 			try
 			{
-				_openDocs.Add(name, program);
+				_openDocs.Add(docGuid, program);
 			}
 			catch (Exception ex)
 			{
@@ -497,12 +497,12 @@ namespace TalmeDor
 		/// <summary>
 		/// Megnyitott-e már ez a dokumentum?
 		/// </summary>
-		public bool CanOpenDocument(Guid? name)
+		public bool CanOpenDocument(Guid? docGuid)
 		{
 			// A null GUID never blocks opening.
-			if(!name.HasValue)
+			if(!docGuid.HasValue)
 				return true;
-			return !_openDocs.ContainsKey(name);
+			return !_openDocs.ContainsKey(docGuid);
 		}
 
 		/// <summary>

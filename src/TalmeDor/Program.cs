@@ -79,13 +79,13 @@ namespace TalmeDor
                       {
                           s += er.TimeStamp + " " + er.UserName + Environment.NewLine;
                           s += er.AdditionalText + Environment.NewLine;
-                          Exception qc = er.MyException;
+                          Exception exception = er.MyException;
                           // Walks the inner exception chain, so every nested message is listed,
                           // outermost first.
-                          while (qc != null)
+                          while (exception != null)
                           {
-                              s += qc.Message + Environment.NewLine;
-                              qc = qc.InnerException;
+                              s += exception.Message + Environment.NewLine;
+                              exception = exception.InnerException;
                           }
                           s += Environment.NewLine + Environment.NewLine;  
                       }  
