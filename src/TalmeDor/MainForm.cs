@@ -115,8 +115,7 @@ namespace TalmeDor
 			Text += " " + actualVersion.Major + "." + actualVersion.Minor+"."+actualVersion.Build;
 
 			VersionCheck verCheck = new VersionCheck();
-			DialogResult traceResult = verCheck.ShowDialog();
-			if (traceResult == DialogResult.No)
+			if (verCheck.ShowDialog() == DialogResult.No)
 			{
 				_errorList.Enqueue(new ErrorMessage(verCheck.ErrorText,"Hiba a verzió ellenőrzés közben", ""));
 				MessageBox.Show("Az Ön által használt programnak elérhető újabb verziója!\r\n"+
@@ -205,11 +204,10 @@ namespace TalmeDor
 				// cleanup as a failed open.
 				if (e.Error != null)
 					throw e.Error;
-				var eventArgs = e;
 				GetWordInstance();
 
 				object missingObject = Missing.Value;
-				object fileName = eventArgs.FileName;
+				object fileName = e.FileName;
 
 				// _fastOpen tells WordInstanceEventsDocumentOpen not to close this document as an
 				// unexpected one.
@@ -525,8 +523,7 @@ namespace TalmeDor
 
 					object saveChanges = false;
 					object missingObject = Missing.Value;
-					object missingObject2 = Missing.Value;
-					myDoc.Close(ref saveChanges, ref missingObject, ref missingObject2);
+					myDoc.Close(ref saveChanges, ref missingObject, ref missingObject);
 					_fastClose = false;
 					if (File.Exists(fileName))
 						File.Delete(fileName);
@@ -545,8 +542,7 @@ namespace TalmeDor
 					object saveChanges = false;
 
 					object missingObject = Missing.Value;
-					object missingObject2 = Missing.Value;
-					myDoc.Close(ref saveChanges, ref missingObject, ref missingObject2);
+					myDoc.Close(ref saveChanges, ref missingObject, ref missingObject);
 					_fastClose = false;
 				}
 				catch (Exception ex)
@@ -564,8 +560,7 @@ namespace TalmeDor
 					{
 						object saveChanges = false;
 						object missingObject = Missing.Value;
-						object missingObject2 = Missing.Value;
-						_wordApp.Quit(ref saveChanges, ref missingObject, ref missingObject2);
+						_wordApp.Quit(ref saveChanges, ref missingObject, ref missingObject);
 					}
 					catch (Exception ex)
 					{
