@@ -58,21 +58,14 @@ namespace TalmeDor {
                     _wordWindow = (int)myproc.MainWindowHandle;
                 }
             }
-            int thisWindow = _wordWindow;
             // Word's window becomes a child of panel1, so it is drawn inside the tab.
-            SetParent(thisWindow, panel1.Handle.ToInt32());
+            SetParent(_wordWindow, panel1.Handle.ToInt32());
             var borderSize = SystemInformation.Border3DSize;
             int xBorderSize = borderSize.Width;
-            var yBorderSize = SystemInformation.Border3DSize;
-            int heightBorderSize = yBorderSize.Height;
+            int heightBorderSize = borderSize.Height;
 
             int windowTitleBarHeight = SystemInformation.CaptionHeight;
-            int thisWindowXPos = _wordWindow;
-            int thisWindowYPos = (-2 * xBorderSize);
-            int thisWindowWidth = -2 * heightBorderSize - windowTitleBarHeight - _offset;
-            int thisWindowHeigth = Bounds.Width + 4 * xBorderSize;
-            var bounds = Bounds;
-            MoveWindow(thisWindowXPos, thisWindowYPos, thisWindowWidth, thisWindowHeigth, bounds.Height + windowTitleBarHeight + 4 * heightBorderSize + _offset, true);
+            MoveWindow(_wordWindow, -2 * xBorderSize, -2 * heightBorderSize - windowTitleBarHeight - _offset, Bounds.Width + 4 * xBorderSize, Bounds.Height + windowTitleBarHeight + 4 * heightBorderSize + _offset, true);
 
             // Gombok törlése
             int hSysMenu = GetSystemMenu(_wordWindow, false);
@@ -91,8 +84,7 @@ namespace TalmeDor {
         private void WordTabResize(object sender, EventArgs e) {
             var borderSize = SystemInformation.Border3DSize;
             int xBorderSize = borderSize.Width;
-            var yBorderSize = SystemInformation.Border3DSize;
-            int heightBorderSize = yBorderSize.Height;
+            int heightBorderSize = borderSize.Height;
             int windowTitleBarHeight = SystemInformation.CaptionHeight;
             MoveWindow(_wordWindow, -2 * xBorderSize, -2 * heightBorderSize - windowTitleBarHeight - _offset, Bounds.Width + 4 * xBorderSize, Bounds.Height + windowTitleBarHeight + 4 * heightBorderSize + _offset, true);
         }
