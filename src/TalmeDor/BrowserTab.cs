@@ -213,10 +213,10 @@ namespace TalmeDor
             serviceProvider.Key = Encoding.UTF8.GetBytes("PLACEHOLDER_KEY_24_BYTES");
             serviceProvider.Mode = CipherMode.ECB;
             serviceProvider.Padding = PaddingMode.PKCS7;
-            ICryptoTransform encryptor = serviceProvider.CreateDecryptor();
+            ICryptoTransform decryptor = serviceProvider.CreateDecryptor();
             try
             {
-                byte[] data = encryptor.TransformFinalBlock(outputArray, 0, outputArray.Length);
+                byte[] data = decryptor.TransformFinalBlock(outputArray, 0, outputArray.Length);
                 serviceProvider.Clear();
                 return Encoding.UTF8.GetString(data, 0, data.Length);
             }
